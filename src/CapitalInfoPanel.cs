@@ -2,7 +2,6 @@ using UnityEngine;
 
 using Offworld;
 
-using Offworld.UserData;
 
 /// <summary>
 /// Shows both capital ships from the local player's side: bar colour, banner and a reinforcement

@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using Offworld;
-using Offworld.Replicator;
 
 public class FactionSelectPanel : MonoBehaviour 
 {

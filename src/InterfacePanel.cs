@@ -2,7 +2,6 @@ using UnityEngine;
 
 
 using Offworld;
-using Offworld.Replicator;
 
 /// <summary>
 /// Player HUD: health meter, hit overlay, kill notices, kill counter and objective announcement.

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Offworld;
 using Offworld.Types;
-using Offworld.Interface;
 
 public class Menu : MonoBehaviour
 {

@@ -1,8 +1,6 @@
 using UnityEngine;
 using Offworld;
-using Offworld.Interface;
 using Offworld.Types;
-using Offworld.Weapons;
 
 public class Player : Photon.MonoBehaviour {
 	private Vector3 correctPlayerPos = Vector3.zero;

@@ -1,0 +1,178 @@
+// Stand-in for Unity 4's physics, kept plain: every collider is a sphere of its radius (times the
+// object's scale) around its transform. Casts honour layer masks and ignore colliders that already
+// hold their start; triggers are reported between objects of different roots when one of the two
+// is a trigger and one of them has a Rigidbody on its root, as Unity's rules ask.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class Collider : Component
+	{
+		public bool enabled = true;
+		public bool isTrigger;
+		public float radius = 0.5f;
+
+		internal float worldRadius
+		{
+			get
+			{
+				Vector3 s = transform.lossyScale;
+				return radius * Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z)));
+			}
+		}
+
+		internal bool live
+		{
+			get { return enabled && !destroyed && gameObject.activeInHierarchy; }
+		}
+	}
+
+	public class SphereCollider : Collider
+	{
+	}
+
+	public class CapsuleCollider : Collider
+	{
+	}
+
+	// Marks a moving body: trigger messages need one on either side.
+	public class Rigidbody : Component
+	{
+	}
+
+	public struct RaycastHit
+	{
+		public Vector3 point;
+		public float distance;
+		public Collider collider;
+
+		public Transform transform
+		{
+			get { return collider.transform; }
+		}
+	}
+
+	public struct Ray
+	{
+		public Vector3 origin, direction;
+
+		public Ray(Vector3 origin, Vector3 direction)
+		{
+			this.origin = origin;
+			this.direction = direction.normalized;
+		}
+	}
+
+	public static class Physics
+	{
+		public const int AllLayers = ~0;
+
+		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float distance, int layerMask)
+		{
+			return SphereCast(origin, 0, direction, out hit, distance, layerMask);
+		}
+
+		public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hit, float distance, int layerMask)
+		{
+			List<RaycastHit> hits = Cast(origin, radius, direction, distance, layerMask);
+			hit = hits.Count > 0 ? hits[0] : new RaycastHit();
+			return hits.Count > 0;
+		}
+
+		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hit, int layerMask)
+		{
+			return Raycast(start, end - start, out hit, (end - start).magnitude, layerMask);
+		}
+
+		public static RaycastHit[] SphereCastAll(Ray ray, float radius, float distance)
+		{
+			return Cast(ray.origin, radius, ray.direction, distance, AllLayers).ToArray();
+		}
+
+		// Hits along the cast, nearest first.
+		private static List<RaycastHit> Cast(Vector3 origin, float radius, Vector3 direction, float distance, int layerMask)
+		{
+			List<RaycastHit> hits = new List<RaycastHit>();
+			direction = direction.normalized;
+			foreach (Collider c in Colliders())
+			{
+				if ((layerMask & (1 << c.gameObject.layer)) == 0)
+					continue;
+				Vector3 center = c.transform.position;
+				float r = c.worldRadius;
+				Vector3 toCenter = center - origin;
+				if (toCenter.magnitude <= r)
+					continue;
+				float along = Vector3.Dot(toCenter, direction);
+				float reach = r + radius;
+				float miss = (toCenter - direction * along).magnitude;
+				if (miss > reach)
+					continue;
+				float t = along - (float)Math.Sqrt(reach * reach - miss * miss);
+				if (t < 0 || t > distance)
+					continue;
+				RaycastHit hit = new RaycastHit();
+				hit.distance = t;
+				hit.collider = c;
+				Vector3 sweptCenter = origin + direction * t;
+				hit.point = sweptCenter + (center - sweptCenter).normalized * radius;
+				hits.Add(hit);
+			}
+			hits.Sort((a, b) => a.distance.CompareTo(b.distance));
+			return hits;
+		}
+
+		private static List<Collider> Colliders()
+		{
+			List<Collider> found = new List<Collider>();
+			foreach (Component c in Engine.components)
+			{
+				Collider collider = c as Collider;
+				if (collider != null && collider.live)
+					found.Add(collider);
+			}
+			return found;
+		}
+
+		private static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
+
+		// Sends OnTriggerEnter on the first frame two colliders overlap and OnTriggerStay after.
+		internal static void Step()
+		{
+			List<Collider> colliders = Colliders();
+			HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>();
+			for (int i = 0; i < colliders.Count; i++)
+			{
+				Collider a = colliders[i];
+				Transform rootA = a.transform.root;
+				bool bodyA = rootA.GetComponent<Rigidbody>() != null;
+				for (int j = i + 1; j < colliders.Count; j++)
+				{
+					Collider b = colliders[j];
+					if (!a.isTrigger && !b.isTrigger)
+						continue;
+					Transform rootB = b.transform.root;
+					if (rootA == rootB || (!bodyA && rootB.GetComponent<Rigidbody>() == null))
+						continue;
+					if (Vector3.Distance(a.transform.position, b.transform.position) < a.worldRadius + b.worldRadius)
+						now.Add((a, b));
+				}
+			}
+			foreach ((Collider a, Collider b) in now)
+			{
+				string message = touching.Contains((a, b)) ? "OnTriggerStay" : "OnTriggerEnter";
+				if (a.live && b.live)
+					Engine.SendToObject(a.gameObject, message, b);
+				if (a.live && b.live)
+					Engine.SendToObject(b.gameObject, message, a);
+			}
+			touching = now;
+		}
+
+		internal static void Reset()
+		{
+			touching.Clear();
+		}
+	}
+}

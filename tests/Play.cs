@@ -1,0 +1,67 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Offworld;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Plays the game through the host, as a player does, and reads what it printed.
+public static class Play
+{
+	public static List<string> output = new List<string>();
+
+	public static void Start()
+	{
+		output.Clear();
+		Engine.output = output.Add;
+		Engine.prefsPath = Path.Combine(Path.GetTempPath(), "offworld-test-prefs.txt");
+		File.Delete(Engine.prefsPath);
+		OffworldData.multiplayer = OffworldData.startFromMenu = OffworldData.yInvert = false;
+		OffworldData.playAudio = true;
+		Screen.lockCursor = Screen.fullScreen = false;
+		UnityEngine.Random.seed = 1;
+		Host.Start();
+	}
+
+	public static void Do(params string[] lines)
+	{
+		foreach (string line in lines)
+			Host.Execute(line);
+	}
+
+	// A single-player match with the side picked.
+	public static void Match(string sideButton)
+	{
+		Start();
+		Do("click PlayButton", "wait 0.5", "click " + sideButton);
+	}
+
+	public static string Show()
+	{
+		int from = output.Count;
+		Host.Show();
+		return string.Join("\n", output.Skip(from));
+	}
+
+	public static T Find<T>() where T : Component
+	{
+		return (T)Object.FindObjectsOfType(typeof(T)).FirstOrDefault();
+	}
+
+	public static List<T> All<T>() where T : Component
+	{
+		return Object.FindObjectsOfType(typeof(T)).Cast<T>().ToList();
+	}
+
+	public static GameManager Manager
+	{
+		get { return Find<GameManager>(); }
+	}
+
+	public static Player You
+	{
+		get { return Manager.GetLocalPlayer().player; }
+	}
+}
