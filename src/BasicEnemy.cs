@@ -85,6 +85,7 @@ public class BasicEnemy : MonoBehaviour {
 		GameObject bullet = PhotonNetwork.Instantiate("Bullet", transform.position, Quaternion.identity, 0);
 		bullet.transform.LookAt(_target.transform);
 		bullet.transform.Rotate(error);
+		bullet.GetComponent<BasicBullet>().SetOwner(gameObject, -4, 200, 10, _fireRange * 2);
 	}
 
 	void ShootSecondary() {

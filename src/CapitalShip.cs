@@ -232,7 +232,7 @@ public class CapitalShip : Photon.MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// On the master client, or offline, this call has no effect.
+	/// Non-master clients pass the damage to the master; the master, or an offline game, applies it.
 	/// </summary>
 	public void InflictDamage(float damage) {
 		if (OffworldData.multiplayer == true) {
@@ -241,6 +241,8 @@ public class CapitalShip : Photon.MonoBehaviour {
 				return;
 			}
 		}
+
+		manager.LocalCapitalShipDamage((int) faction, damage);
 	}
 
 	[RPC] //RPC version of 'InflictDamage'

@@ -39,5 +39,10 @@ public class EnemyWeapon : MonoBehaviour {
 	}
 	
 	void Shoot() {
+		var error = new Vector3(Random.Range(-5, 5), Random.Range(-5, 5), Random.Range(-5, 5));
+		GameObject bullet = PhotonNetwork.Instantiate("Bullet", transform.position, Quaternion.identity, 0);
+		bullet.transform.LookAt(_base.target.transform);
+		bullet.transform.Rotate(error);
+		bullet.GetComponent<BasicBullet>().SetOwner(gameObject, -4, 200, 10, _fireRange * 2);
 	}
 }

@@ -291,6 +291,7 @@ public class GameManager : Photon.MonoBehaviour
 		TargetingGUI();
 		WeaponSelect();
 		IconGUI();
+		ScoreScreen();
 	}
 
 	private void WeaponSelect()

@@ -546,6 +546,7 @@ public class InterfaceScript : MonoBehaviour
         PausePanel.SetActive(true);
         CheckAudioState();
         CheckInvertState();
+        CheckWeaponButtonState();
         
 
         Screen.lockCursor = false;
