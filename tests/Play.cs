@@ -38,6 +38,30 @@ public static class Play
 		Do("click PlayButton", "wait 0.5", "click " + sideButton);
 	}
 
+	// Your own ship in the air, past its spawn immunity, after the loadout commands.
+	public static Player Fly(string sideButton, params string[] loadout)
+	{
+		Match(sideButton);
+		Do(loadout);
+		Do("wait 6", "key Space", "wait 5");
+		return You;
+	}
+
+	public static Player Npc(Factions side)
+	{
+		return All<Player>().First(p => p.IsNPC() && p.GetFaction() == side);
+	}
+
+	// Out of the NPCs' sight: they chase nothing farther than 1000 from the centre.
+	public static Vector3 aloft = new Vector3(0, 1100, 0);
+
+	// Places a ship at a point, heading yaw degrees.
+	public static void Put(Player ship, Vector3 position, float yaw)
+	{
+		ship.transform.position = position;
+		ship.aircraft.SetRotation(new Vector3(0, yaw, 0));
+	}
+
 	public static string Show()
 	{
 		int from = output.Count;

@@ -107,17 +107,16 @@ namespace UnityEngine
 			Time.deltaTime = fixedStep * Time.timeScale;
 			Time.time += Time.deltaTime;
 
-			Physics.Step();
-			ResumeCoroutines(true);
-			if (beforeUpdate != null)
-				beforeUpdate();
-
 			foreach (Behaviour b in Live())
 				if (!b.started && IsLive(b))
 				{
 					b.started = true;
 					Send(b, "Start", null);
 				}
+			Physics.Step();
+			ResumeCoroutines(true);
+			if (beforeUpdate != null)
+				beforeUpdate();
 			foreach (Behaviour b in Live())
 				if (b.started && IsLive(b))
 					Send(b, "Update", null);

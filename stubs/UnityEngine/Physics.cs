@@ -1,7 +1,8 @@
 // Stand-in for Unity 4's physics, kept plain: every collider is a sphere of its radius (times the
 // object's scale) around its transform. Casts honour layer masks and ignore colliders that already
-// hold their start; triggers are reported between objects of different roots when one of the two
-// is a trigger and one of them has a Rigidbody on its root, as Unity's rules ask.
+// hold their start point (a sphere cast that touches one at its start hits it at distance 0).
+// Triggers are reported between objects of different roots when one of the two is a trigger and
+// one of them has a Rigidbody on its root, as Unity's rules ask.
 using System;
 using System.Collections.Generic;
 
@@ -106,12 +107,10 @@ namespace UnityEngine
 					continue;
 				float along = Vector3.Dot(toCenter, direction);
 				float reach = r + radius;
+				if ((toCenter - direction * Mathf.Clamp(along, 0, distance)).magnitude > reach)
+					continue;
 				float miss = (toCenter - direction * along).magnitude;
-				if (miss > reach)
-					continue;
-				float t = along - (float)Math.Sqrt(reach * reach - miss * miss);
-				if (t < 0 || t > distance)
-					continue;
+				float t = Math.Max(0, along - (float)Math.Sqrt(reach * reach - miss * miss));
 				RaycastHit hit = new RaycastHit();
 				hit.distance = t;
 				hit.collider = c;
