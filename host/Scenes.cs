@@ -45,6 +45,14 @@ public static class Scenes
 		return go;
 	}
 
+	// A texture with blank placeholder art.
+	static GameObject Texture(string name, GameObject parent)
+	{
+		GameObject go = Make(name, parent, typeof(UITexture));
+		go.GetComponent<UITexture>().mainTexture = (Texture2D)Resources.Load("Interface/" + name);
+		return go;
+	}
+
 	static GameObject Sprite(string name, GameObject parent, string sprite, Type type)
 	{
 		GameObject go = Make(name, parent, type);
@@ -117,7 +125,7 @@ public static class Scenes
 		Label("PlayerNameLabel", objective, "");
 		Make("KillsLabel", Make("Kills", hud), typeof(TweenScale));
 		Sprite("Reticule", hud, "Reticule", typeof(UISprite)).AddComponent<TweenScale>();
-		GameObject hit = Make("HitDevries", hud, typeof(UITexture));
+		GameObject hit = Texture("HitDevries", hud);
 		Label("KillsLabel", Make("CapitalInfoPanelKills", null), "0");
 		InterfacePanel panel = hud.AddComponent<InterfacePanel>();
 		panel.interfacePanel = hud;
@@ -212,7 +220,7 @@ public static class Scenes
 		foreach (string label in new[] { "GameOverHeader", "GameOverDesc", "KillAmountLabel", "DeathAmountLabel" })
 			Label(label, gameOver, "");
 		foreach (string flag in new[] { "NinjaBackground", "NinjaBackground2", "RoyalBackground", "RoyalBackground2" })
-			Make(flag, gameOver, typeof(UITexture));
+			Texture(flag, gameOver);
 		Button("RestartButton", gameOver);
 		Button("MenuButton", gameOver);
 		gameOver.AddComponent<GameOverPanel>();

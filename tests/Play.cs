@@ -43,7 +43,7 @@ public static class Play
 	{
 		Match(sideButton);
 		Do(loadout);
-		Do("wait 6", "key Space", "wait 5");
+		Do("wait 6", "key Space", "wait 5.5");
 		return You;
 	}
 
