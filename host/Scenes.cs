@@ -25,7 +25,10 @@ public static class Scenes
 	{
 		GameObject go = new GameObject(name);
 		if (parent != null)
+		{
 			go.transform.parent = parent.transform;
+			go.transform.localPosition = Vector3.zero;
+		}
 		foreach (Type t in components)
 			go.AddComponent(t);
 		return go;

@@ -510,7 +510,7 @@ public class Player : Photon.MonoBehaviour {
 						if(aircraft.weaponSockets[0].aircraftWeapon == AircraftWeapons.TriCannon &&
 						   distance > 5.0f && distance < 200.0f)
 							aircraft.Fire(WeaponStandV2.primary);
-						if(aircraft.weaponSockets[0].aircraftWeapon == AircraftWeapons.None &&
+						if(aircraft.weaponSockets[0].aircraftWeapon == AircraftWeapons.LongGun &&
 						   distance > 5.0f && distance < 500.0f)
 							aircraft.Fire(WeaponStandV2.primary);
 						if(aircraft.weaponSockets[1].weapon != null)
