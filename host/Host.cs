@@ -140,8 +140,12 @@ public static class Host
 			string what = null;
 			if (c is UILabel)
 				what = "label \"" + ((UILabel)c).text + "\"";
+			else if (c is UISlicedSprite && c.transform.localScale.x != 1)
+				what = "bar " + ((UISprite)c).spriteName + " width " + c.transform.localScale.x.ToString("0.0");
 			else if (c is UISprite)
 				what = "sprite " + ((UISprite)c).spriteName + (((UISprite)c).enabled ? "" : " (off)");
+			else if (c is UITweener && c.GetComponent<UITweener>().enabled)
+				what = c.GetType().Name + " playing";
 			else if (c is UICheckbox)
 				what = "checkbox " + (((UICheckbox)c).isChecked ? "on" : "off");
 			else if (c is UIInput)

@@ -73,7 +73,7 @@ public static class Prefabs
 
 	static GameObject Capital(string side, float dockZ, float dockYaw)
 	{
-		GameObject go = Make(side + "_CapitalShip", null, typeof(CapitalShip), typeof(PhotonView));
+		GameObject go = Make(side + "_CapitalShip", null, typeof(CapitalShip), typeof(Rigidbody), typeof(PhotonView));
 		go.tag = "CapitalShip";
 		go.GetComponent<PhotonView>().observed = go.GetComponent<CapitalShip>();
 		Collider<SphereCollider>(go, 45, false);

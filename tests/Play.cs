@@ -52,6 +52,15 @@ public static class Play
 		return All<Player>().First(p => p.IsNPC() && p.GetFaction() == side);
 	}
 
+	// Sends every other pilot far off, out of the way for a while.
+	public static void Isolate(params Player[] keep)
+	{
+		int i = 0;
+		foreach (Player p in All<Player>())
+			if (p.IsNPC() && !keep.Contains(p))
+				Put(p, new Vector3(i++ * 30 - 500, 1150, 0), 0);
+	}
+
 	// Out of the NPCs' sight: they chase nothing farther than 1000 from the centre.
 	public static Vector3 aloft = new Vector3(0, 1100, 0);
 
