@@ -50,9 +50,11 @@ public static class Host
 					Click(rest);
 					break;
 				case "key":
-					Input.PressKey(rest);
+					foreach (string k in rest.Split('+'))
+						Input.PressKey(k);
 					Engine.Frame();
-					Input.ReleaseKey(rest);
+					foreach (string k in rest.Split('+'))
+						Input.ReleaseKey(k);
 					break;
 				case "hold":
 					string key = rest.Substring(0, rest.LastIndexOf(' '));
