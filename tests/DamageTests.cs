@@ -55,4 +55,19 @@ public class DamageTests
 		Assert.True(ship == null);
 		Assert.Equal(1, Play.Manager.GetLocalPlayer().deaths);
 	}
+
+	[Fact]
+	public void ShootingDownAnAllyIsABetrayalThatCostsAKill()
+	{
+		Player ship = Play.Fly("RoyalSelectButton");
+		Player ally = Play.Npc(Factions.Red);
+		string name = Play.Manager.GetGamePlayer(ally.GetID()).npcName;
+		ally.aircraft.AlterHealth(ally.aircraft.health - 1);
+		Play.Put(ship, Play.aloft, 0);
+		Play.Put(ally, Play.aloft + new Vector3(0, 0, 40), 0);
+		Play.Do("key Mouse0", "wait 0.1");
+		Assert.True(ally == null);
+		Assert.Equal(-1, Play.Manager.GetLocalPlayer().kills);
+		Assert.Contains("PlayerKilledLabel: label \"Betrayed " + name + "!\"", Play.Show());
+	}
 }
