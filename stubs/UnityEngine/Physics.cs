@@ -140,24 +140,27 @@ namespace UnityEngine
 		internal static void Step()
 		{
 			List<Collider> colliders = Colliders();
-			HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>();
-			for (int i = 0; i < colliders.Count; i++)
+			int n = colliders.Count;
+			Vector3[] centers = new Vector3[n];
+			float[] radii = new float[n];
+			Transform[] roots = new Transform[n];
+			bool[] bodies = new bool[n];
+			for (int i = 0; i < n; i++)
 			{
-				Collider a = colliders[i];
-				Transform rootA = a.transform.root;
-				bool bodyA = rootA.GetComponent<Rigidbody>() != null;
-				for (int j = i + 1; j < colliders.Count; j++)
-				{
-					Collider b = colliders[j];
-					if (!a.isTrigger && !b.isTrigger)
-						continue;
-					Transform rootB = b.transform.root;
-					if (rootA == rootB || (!bodyA && rootB.GetComponent<Rigidbody>() == null))
-						continue;
-					if (Vector3.Distance(a.transform.position, b.transform.position) < a.worldRadius + b.worldRadius)
-						now.Add((a, b));
-				}
+				centers[i] = colliders[i].transform.position;
+				radii[i] = colliders[i].worldRadius;
+				roots[i] = colliders[i].transform.root;
+				bodies[i] = roots[i].GetComponent<Rigidbody>() != null;
 			}
+			HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>();
+			for (int i = 0; i < n; i++)
+				for (int j = i + 1; j < n; j++)
+				{
+					if ((!colliders[i].isTrigger && !colliders[j].isTrigger) || (!bodies[i] && !bodies[j]) || roots[i] == roots[j])
+						continue;
+					if (Vector3.Distance(centers[i], centers[j]) < radii[i] + radii[j])
+						now.Add((colliders[i], colliders[j]));
+				}
 			foreach ((Collider a, Collider b) in now)
 			{
 				string message = touching.Contains((a, b)) ? "OnTriggerStay" : "OnTriggerEnter";
