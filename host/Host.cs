@@ -178,6 +178,8 @@ public static class Host
 			Engine.output("  " + ship.name + " health " + manager.GetCapitalHealth(ship.faction).ToString("0") +
 				", reinforcements " + manager.GetTeamResources(ship.faction) + ", cannons alive " + alive + " of " + (ship.cannons == null ? 0 : ship.cannons.Length));
 		}
+		int mines = UnityEngine.Object.FindObjectsOfType(typeof(BulletMine)).Length;
+		Engine.output("  in the air: " + (UnityEngine.Object.FindObjectsOfType(typeof(BasicBullet)).Length - mines) + " bullets, " + mines + " mines");
 		foreach (Burn burn in UnityEngine.Object.FindObjectsOfType(typeof(Burn)))
 			if (burn.spawnedFire)
 				Engine.output("  " + burn.name + " burning, blend " + burn.renderer.material.GetFloat("_Blend").ToString("0.00"));
