@@ -11,18 +11,6 @@ public class BattleTests
 		return Play.All<Cannon>().OrderBy(c => Vector3.Distance(c.transform.position, position)).First();
 	}
 
-	// Keeps a ship where it is put for a while; returns the damage it took.
-	static float Hold(Player ship, Vector3 position, float seconds)
-	{
-		float hp = ship.aircraft.health;
-		for (float t = 0; t < seconds && ship != null; t += 0.02f)
-		{
-			Play.Put(ship, position, 0);
-			Play.Do("wait 0.02");
-		}
-		return hp - ship.aircraft.health;
-	}
-
 	[Fact]
 	public void CannonsShootEnemiesInRangeAndSightOnly()
 	{
@@ -32,9 +20,9 @@ public class BattleTests
 		Cannon cannon = CannonAt(new Vector3(0, 0, -660));
 		foreach (Cannon other in Play.All<Cannon>().Where(c => c != cannon))
 			other.dead = true;
-		Assert.Equal(0, Hold(enemy, new Vector3(0, 5, -340), 2));
-		Assert.Equal(0, Hold(enemy, new Vector3(0, 5, -500), 2));
-		Assert.True(Hold(enemy, new Vector3(0, 5, -800), 2) > 0);
+		Assert.Equal(0, Play.Hold(enemy, new Vector3(0, 5, -340), 2));
+		Assert.Equal(0, Play.Hold(enemy, new Vector3(0, 5, -500), 2));
+		Assert.True(Play.Hold(enemy, new Vector3(0, 5, -800), 2) > 0);
 	}
 
 	[Fact]

@@ -71,6 +71,18 @@ public static class Play
 		ship.aircraft.SetRotation(new Vector3(0, yaw, 0));
 	}
 
+	// Keeps a ship where it is put for a while; returns the damage it took.
+	public static float Hold(Player ship, Vector3 position, float seconds)
+	{
+		float hp = ship.aircraft.health;
+		for (float t = 0; t < seconds && ship != null; t += 0.02f)
+		{
+			Put(ship, position, 0);
+			Do("wait 0.02");
+		}
+		return hp - ship.aircraft.health;
+	}
+
 	public static string Show()
 	{
 		int from = output.Count;

@@ -32,18 +32,6 @@ public class WorldTests
 		Assert.False(foliage.enabled || wheat.enabled);
 	}
 
-	// Keeps your ship still for a while; returns the damage it took.
-	static float Hold(Player ship, float seconds)
-	{
-		float hp = ship.aircraft.health;
-		for (float t = 0; t < seconds; t += 0.02f)
-		{
-			Play.Put(ship, Play.aloft, 0);
-			Play.Do("wait 0.02");
-		}
-		return hp - ship.aircraft.health;
-	}
-
 	[Fact]
 	public void ADronePatrolsAttacksAPlayerInRangeFiresAndRetreats()
 	{
@@ -51,7 +39,7 @@ public class WorldTests
 		Play.Put(ship, Play.aloft, 0);
 		Play.Do("place Drones/EnemyBase 0 1100 -90");
 		EnemyBase drone = Play.Find<EnemyBase>();
-		Assert.True(Hold(ship, 6) > 0);
+		Assert.True(Play.Hold(ship, Play.aloft, 6) > 0);
 		Assert.Equal(EnemyBase.BehaviourStates.Attack, drone.behaviour);
 		Assert.Equal(new Color(255, 0, 0), drone.renderer.material.color);
 		Play.Put(ship, new Vector3(0, 0, 0), 0);
