@@ -28,6 +28,21 @@ namespace Offworld
 
 		public static void StartMultiPlayer(MonoBehaviour caller)
 		{
+			startFromMenu = true;
+			multiplayer = true;
+			caller.StartCoroutine(JoinRoom());
+		}
+
+		//The queue stays paused until GameManager.Awake, so the room's join reaches the game level
+		private static System.Collections.IEnumerator JoinRoom()
+		{
+			PhotonNetwork.ConnectUsingSettings(gameVersion);
+			while (!PhotonNetwork.connected)
+				yield return null;
+
+			PhotonNetwork.JoinOrCreateRoom("Offworld", new RoomOptions(), TypedLobby.Default);
+			PhotonNetwork.isMessageQueueRunning = false;
+			Application.LoadLevel(1);
 		}
 	}
 }

@@ -82,6 +82,7 @@ public class RoomOptions
 
 public class TypedLobby
 {
+	public static readonly TypedLobby Default = new TypedLobby();
 }
 
 public class PhotonView : Photon.MonoBehaviour
