@@ -171,7 +171,7 @@ public static class PhotonNetwork
 
 	public static bool isMessageQueueRunning = true;
 	public static int sendRateOnSerialize = 10;
-	// RPCs addressed to remote players only, which nothing here runs.
+	// RPCs addressed to remote players only, which nothing here runs; Disconnect clears them.
 	public static List<string> sentToOthers = new List<string>();
 
 	static PhotonNetwork()
@@ -239,6 +239,7 @@ public static class PhotonNetwork
 		players.Clear();
 		buffered.Clear();
 		queue.Clear();
+		sentToOthers.Clear();
 		if (connected)
 			queue.Enqueue(() => Engine.Broadcast("OnDisconnectedFromPhoton"));
 		connected = false;
@@ -250,6 +251,11 @@ public static class PhotonNetwork
 		if (prefab == null)
 		{
 			Debug.LogError("PhotonNetwork.Instantiate: no prefab \"" + prefabName + "\" in Resources");
+			return null;
+		}
+		if (((GameObject)prefab).GetComponent<PhotonView>() == null)
+		{
+			Debug.LogError("PhotonNetwork.Instantiate: the prefab \"" + prefabName + "\" has no PhotonView");
 			return null;
 		}
 		GameObject go = (GameObject)UnityEngine.Object.Instantiate(prefab, position, rotation);
