@@ -59,7 +59,7 @@ public class BulletMine : BasicBullet {
 		if (Offworld.OffworldData.multiplayer)
 		{
 			if (col.transform.root.tag == "Player" || col.transform.root.tag == "Enemy")
-				col.transform.root.GetComponent<Player>().photonView.RPC("InflictDamage", col.transform.root.GetComponent<Player>().photonView.owner, _damage, _ownerID);
+				col.transform.root.GetComponent<Player>().photonView.RPC("RPC_InflictDamage", col.transform.root.GetComponent<Player>().photonView.owner, _damage, _ownerID);
 
 		} else {
 			if (col.transform.root.tag == "Player" || col.transform.root.tag == "Enemy")
