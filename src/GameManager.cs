@@ -1249,6 +1249,7 @@ public class GameManager : Photon.MonoBehaviour
 	{
 		showVictoryWindow = true;
 		winningFaction = (Offworld.Factions) faction;
+		interfaceScript.VictoryWindow();
 	}
 
 	[RPC]
