@@ -1784,6 +1784,9 @@ public class GameManager : Photon.MonoBehaviour
 			if (value == Offworld.Factions.Neutral)
 				return;
 
+			if (Offworld.OffworldData.multiplayer)
+				photonView.RPC("FactionSelect", PhotonTargets.MasterClient, (int)value);
+
 			if (observedConnections.Count == 0)
 				return;
 
