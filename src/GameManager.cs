@@ -292,6 +292,21 @@ public class GameManager : Photon.MonoBehaviour
 		WeaponSelect();
 		IconGUI();
 		ScoreScreen();
+		ChatSystem();
+		KillFeed();
+	}
+
+	private void KillFeed()
+	{
+		for (int i = 0; i < killNotifications.Count; i++)
+		{
+			for (int j = 0; j < killNotifications[i].content.Count; j++)
+			{
+				GUI.color = killNotifications[i].content[j].color;
+				GUI.Label(new Rect(Screen.width - 450 + 150*j, 10 + 20*i, 150, 25), killNotifications[i].content[j].text);
+			}
+		}
+		GUI.color = Color.white;
 	}
 
 	private void WeaponSelect()
