@@ -28,9 +28,10 @@ public static class Prefabs
 		return alert;
 	}
 
+	// Effects, with the PhotonView that lets a networked game instantiate them.
 	static GameObject Particles(string name, bool loop)
 	{
-		GameObject go = Make(name, null);
+		GameObject go = Make(name, null, typeof(PhotonView));
 		go.AddComponent<ParticleSystem>().loop = loop;
 		return go;
 	}
@@ -118,7 +119,6 @@ public static class Prefabs
 	{
 		GameObject go = Particles(name, false);
 		go.AddComponent<ParticleBase>();
-		go.AddComponent<PhotonView>();
 		return go;
 	}
 
