@@ -185,5 +185,7 @@ public static class Host
 				Engine.output("  " + burn.name + " burning, blend " + burn.renderer.material.GetFloat("_Blend").ToString("0.00"));
 		foreach (EnemyBase drone in UnityEngine.Object.FindObjectsOfType(typeof(EnemyBase)))
 			Engine.output("  drone " + drone.behaviour + " at " + drone.transform.position);
+		foreach (BasicEnemy drone in UnityEngine.Object.FindObjectsOfType(typeof(BasicEnemy)))
+			Engine.output("  basic drone at " + drone.transform.position);
 	}
 }
