@@ -44,7 +44,6 @@ public class PhotonPlayer
 public class PhotonMessageInfo
 {
 	public PhotonPlayer sender;
-	public PhotonView photonView;
 }
 
 // Written in order by SendNext and read back in the same order by ReceiveNext.
@@ -69,11 +68,6 @@ public class PhotonStream
 	{
 		return data[next++];
 	}
-
-	public object[] ToArray()
-	{
-		return data.ToArray();
-	}
 }
 
 public class RoomOptions
@@ -89,8 +83,6 @@ public class PhotonView : Photon.MonoBehaviour
 {
 	public Component observed;
 	public PhotonPlayer ownerPlayer;
-	// What the observed component wrote the last time it was serialized.
-	public object[] lastSerialized;
 
 	// Views of the scene, which no player instantiated, belong to the master client.
 	public PhotonPlayer owner
@@ -139,7 +131,6 @@ public class PhotonView : Photon.MonoBehaviour
 					{
 						PhotonMessageInfo info = new PhotonMessageInfo();
 						info.sender = sender;
-						info.photonView = this;
 						args.Add(info);
 					}
 					try
@@ -306,9 +297,7 @@ public static class PhotonNetwork
 			PhotonStream stream = new PhotonStream(true, null);
 			PhotonMessageInfo info = new PhotonMessageInfo();
 			info.sender = local;
-			info.photonView = view;
 			Engine.Send(view.observed, "OnPhotonSerializeView", new object[] { stream, info });
-			view.lastSerialized = stream.ToArray();
 		}
 	}
 }

@@ -21,11 +21,6 @@ namespace UnityEngine
 			float dx = a.x - b.x, dy = a.y - b.y;
 			return (float)Math.Sqrt(dx * dx + dy * dy);
 		}
-
-		public override string ToString()
-		{
-			return "(" + x.ToString("0.0") + ", " + y.ToString("0.0") + ")";
-		}
 	}
 
 	public struct Vector3

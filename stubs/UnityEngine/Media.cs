@@ -163,19 +163,15 @@ namespace UnityEngine
 
 	public class AudioSource : Behaviour
 	{
-		public AudioClip clip;
 		public float pitch = 1;
 		public bool mute;
-		public AudioClip lastPlayed;
 
 		public void PlayOneShot(AudioClip clip)
 		{
-			PlayOneShot(clip, 1);
 		}
 
 		public void PlayOneShot(AudioClip clip, float volumeScale)
 		{
-			lastPlayed = clip;
 		}
 	}
 

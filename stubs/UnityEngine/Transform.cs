@@ -37,8 +37,6 @@ namespace UnityEngine
 					value.children.Add(this);
 				position = p;
 				rotation = r;
-				if (value != null)
-					gameObject.Activate();
 			}
 		}
 
