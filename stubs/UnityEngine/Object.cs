@@ -120,7 +120,7 @@ namespace UnityEngine
 				{
 					if (f.IsDefined(typeof(NonSerializedAttribute)) || f.IsInitOnly)
 						continue;
-					if (!engineType && !f.IsPublic && f.GetCustomAttribute<SerializeField>() == null)
+					if (!engineType && !f.IsPublic)
 						continue;
 					object value;
 					if (CloneValue(f.GetValue(from), map, out value))
@@ -197,11 +197,6 @@ namespace UnityEngine
 				return;
 			Engine.ScheduleDestroy(obj, Time.time + t);
 		}
-	}
-
-	[AttributeUsage(AttributeTargets.Field)]
-	public class SerializeField : Attribute
-	{
 	}
 
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
