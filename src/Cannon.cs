@@ -293,8 +293,9 @@ public class Cannon : Photon.MonoBehaviour {
 
 		health -= damage;
 		
-		if (health < 0) {
+		if (health <= 0) {
 			health = 0;
+			Death();
 		}
 
 		if (!pfxSystem.isPlaying) {

@@ -1222,7 +1222,7 @@ public class GameManager : Photon.MonoBehaviour
 		if (!PhotonNetwork.isMasterClient)
 			return;
 
-		if (respawnCountdownTimer > 0)
+		if (info.sender == PhotonNetwork.player && respawnCountdownTimer > 0)
 			return;
 
 		int f = (int)GetGamePlayer(info.sender).faction;

@@ -629,6 +629,8 @@ public class Player : Photon.MonoBehaviour {
 	
 	private void ExternalDeath(int reason)
 	{
+		if(OffworldData.multiplayer && !photonView.isMine)
+			return;
 		if (OffworldData.multiplayer)
 			manager.photonView.RPC("AddPlayerDeath", PhotonTargets.MasterClient, new object[]{ID, reason});
 		else
@@ -638,6 +640,8 @@ public class Player : Photon.MonoBehaviour {
 	
 	private void CollisionDamage(float damage)
 	{
+		if(OffworldData.multiplayer && !photonView.isMine)
+			return;
 		if(aircraft.health <= 0)
 			return;
 		if(immunityTime > 0.0f)

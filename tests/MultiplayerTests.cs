@@ -77,10 +77,40 @@ public class MultiplayerTests
 		Receive(clients[16], "FactionSelect", (int)Factions.Blue);
 		Assert.Null(Play.Manager.GetGamePlayer(clients[16]));
 
-		Play.Do("wait 6");
+		Play.Do("wait 6", "key Space", "wait 0.1");
 		int blue = Play.Manager.GetTeamResources(Factions.Blue);
 		Receive(clients[0], "RequestRespawn");
 		Assert.Equal(blue - 1, Play.Manager.GetTeamResources(Factions.Blue));
 		Assert.Contains("RecieveRespawn to Client1", PhotonNetwork.sentToOthers);
+	}
+
+	[Fact]
+	public void AClientsHitsOnACannonBringItDownAndACopyOfItsShipIsLeftToIt()
+	{
+		Join();
+		Play.Do("click RoyalSelectButton", "wait 6", "key Space", "wait 5.5");
+		PhotonPlayer client = PhotonNetwork.AddRemotePlayer("Client");
+		Cannon cannon = Play.All<Cannon>().First();
+		PhotonNetwork.ReceiveRPC(client, cannon.photonView, "RPC_InflictDamage", 400f);
+		Play.Do("wait 0.1");
+		Assert.True(cannon.dead);
+
+		// A ship that the client owns, as this client sees it.
+		Player copy = Play.Npc(Factions.Blue);
+		copy.photonView.ownerPlayer = client;
+		GameManager.GamePlayer pilot = Play.Manager.GetGamePlayer(copy.GetID());
+		Play.Put(copy, new Vector3(-250, 0, 30), 0);
+		Play.Do("wait 0.1");
+		// No stream has come for it, so it keeps drifting to the centre.
+		Play.Put(copy, Vector3.zero, 0);
+		Player you = Play.You;
+		for (int i = 0; i < 5; i++)
+		{
+			Play.Put(you, copy.transform.position, 0);
+			Play.Do("wait 0.02");
+		}
+		Assert.True(you.aircraft.health < you.aircraft.maxHealth);
+		Assert.Equal(copy.aircraft.maxHealth, copy.aircraft.health);
+		Assert.Equal(0, pilot.deaths);
 	}
 }
