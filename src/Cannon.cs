@@ -240,7 +240,7 @@ public class Cannon : Photon.MonoBehaviour {
 
 		health -= damage;
 
-		if (id == manager.GetLocalPlayer().ID) {
+		if (manager.GetLocalPlayer() != null && id == manager.GetLocalPlayer().ID) {
 			GameObject.Find("InterfacePanel/Reticule").GetComponent<TweenScale>().Play(true);
 		}
 
@@ -248,7 +248,7 @@ public class Cannon : Photon.MonoBehaviour {
 		// health <= 0 guard.
 		if (health <= 0) {
 			health = 0;
-			if (faction != manager.GetLocalPlayer().faction) {
+			if (manager.GetLocalPlayer() != null && faction != manager.GetLocalPlayer().faction) {
 				// Kill credit is given only when the local player's faction differs from the
 				// cannon's.
 				manager.LocalAddPlayerKill(id, -5);

@@ -645,7 +645,7 @@ public class GameManager : Photon.MonoBehaviour
 
 	private void TargetingSystem()
 	{
-		if (Input.GetKeyDown(KeyCode.T) || Input.GetButtonDown("joystick button 4") || Input.GetButtonDown("joystick button 5"))
+		if (GetLocalPlayer() != null && (Input.GetKeyDown(KeyCode.T) || Input.GetButtonDown("joystick button 4") || Input.GetButtonDown("joystick button 5")))
 		{
 			GameObject[] enemyPlayers = GameObject.FindGameObjectsWithTag("Player");
 			targetIndex = targetIndex + 1;
@@ -821,7 +821,7 @@ public class GameManager : Photon.MonoBehaviour
 			}
 		}
 
-		if (teamResources[(int)GetLocalPlayer().faction] <= 0)
+		if (GetLocalPlayer() != null && teamResources[(int)GetLocalPlayer().faction] <= 0)
         {
 			if(GetLocalPlayer().player == null)
             {
@@ -895,7 +895,7 @@ public class GameManager : Photon.MonoBehaviour
 			interfaceScript.VictoryWindow();
 		}
 
-		if (GetLocalPlayer().player != null)
+		if (GetLocalPlayer() != null && GetLocalPlayer().player != null)
 			GetLocalPlayer().player.NetworkDestroy(false);
 	}
 
@@ -1825,7 +1825,7 @@ public class GameManager : Photon.MonoBehaviour
 	public Offworld.AircraftWeapons playerPrimaryWeapon
 	{
 		get { return GetLocalPlayer().weaponChoice.activePrimary; }
-		set { GetLocalPlayer().weaponChoice.activePrimary = value; }
+		set { if (GetLocalPlayer() != null) GetLocalPlayer().weaponChoice.activePrimary = value; }
 	}
 
 	public Offworld.AircraftWeapons playerSecondaryWeapon

@@ -102,7 +102,7 @@ public class InterfaceScript : MonoBehaviour
     {
         // The countdown and lives labels are refreshed only while the vehicle panel is open, which
         // is the time between a death or the side choice and the next spawn.
-        if (VehicleSelectPanel.activeSelf)
+        if (VehicleSelectPanel.activeSelf && manager.GetLocalPlayer() != null)
         {
             SetSpawns();
         }

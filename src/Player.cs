@@ -582,7 +582,7 @@ public class Player : Photon.MonoBehaviour {
 			if(immunityTime > 0.0f)
 				return;
 			
-			if(id == manager.GetLocalPlayer().ID)
+			if(manager.GetLocalPlayer() != null && id == manager.GetLocalPlayer().ID)
 			{
 				manager.targetedPlayer = aircraft.GetComponent<Player>();
 				GameObject.Find("InterfacePanel/Reticule").GetComponent<TweenScale>().Play(true);

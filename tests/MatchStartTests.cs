@@ -46,6 +46,29 @@ public class MatchStartTests
 	}
 
 	[Fact]
+	public void BeforeASideIsPickedShotsHurtTargetingWaitsAndALostCapitalEndsTheMatch()
+	{
+		Play.Start();
+		Play.Do("click PlayButton", "wait 11");
+		Player red = Play.Npc(Factions.Red);
+		Player blue = Play.Npc(Factions.Blue);
+		Play.Put(red, Play.aloft, 0);
+		Play.Put(blue, Play.aloft + new Vector3(0, 0, 40), 0);
+		red.aircraft.Fire(WeaponStandV2.primary);
+		Play.Do("wait 0.3", "key T");
+		Assert.True(blue == null || blue.aircraft.health < blue.aircraft.maxHealth);
+
+		Play.Manager.LocalCapitalShipDamage((int)Factions.Blue, 1e6f);
+		foreach (Player ship in Play.All<Player>().Where(p => p.GetFaction() == Factions.Blue))
+			ship.aircraft.AlterHealth(1000);
+		Play.Do("wait 0.1");
+		MenuTests.Shows("GameOverPanel/GameOverDesc: label \"The Royal family is victorious!\"");
+		Play.Do("click RestartButton", "wait 0.1");
+		Assert.DoesNotContain(MenuTests.Shows("FactionSelectPanel/RoyalSelectButton: button"), l => l.StartsWith("GameOverPanel"));
+		Assert.DoesNotContain(Play.output, l => l.Contains("Exception"));
+	}
+
+	[Fact]
 	public void LoadoutPickersShowTheChoiceAndTheShipFliesIt()
 	{
 		Play.Match("NinjaSelectButton");
