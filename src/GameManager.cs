@@ -233,7 +233,7 @@ public class GameManager : Photon.MonoBehaviour
 		}
 
 		//Replace any dead AI
-		if (npcRespawnCountDownTimer > 0)
+		if (npcRespawnCountDownTimer > -1)
 			npcRespawnCountDownTimer -= Time.deltaTime;
 		else
 		{

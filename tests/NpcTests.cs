@@ -56,16 +56,21 @@ public class NpcTests
 		GameManager manager = Play.Manager;
 		Player npc = Play.Npc(Factions.Blue);
 		GameManager.GamePlayer pilot = manager.GetGamePlayer(npc.GetID());
-		int reinforcements = manager.GetTeamResources(Factions.Blue);
 		npc.aircraft.AlterHealth(1000);
 		Play.Do("wait 0.1");
+		Assert.True(pilot.player == null, "pilots come back in rounds, 12 s apart");
+
+		int reinforcements = manager.GetTeamResources(Factions.Blue);
+		var ships = manager.GetGamePlayerList().Where(g => g.isNPC && g.faction == Factions.Blue).ToDictionary(g => g.ID, g => g.player);
+		Play.Do("wait 6.6");
 		Assert.True(pilot.player != null && pilot.player != npc);
 		Assert.InRange(Vector3.Distance(pilot.player.transform.position, new Vector3(0, 0, 700)), 0, 100);
-		Assert.Equal(reinforcements - 1, manager.GetTeamResources(Factions.Blue));
+		int back = ships.Count(s => manager.GetGamePlayer(s.Key).player != null && manager.GetGamePlayer(s.Key).player != s.Value);
+		Assert.Equal(reinforcements - back, manager.GetTeamResources(Factions.Blue));
 
 		manager.LocalCapitalShipDamage((int)Factions.Blue, 1e6f);
 		pilot.player.aircraft.AlterHealth(1000);
-		Play.Do("wait 0.1");
+		Play.Do("wait 13");
 		Assert.True(pilot.player == null);
 	}
 }
