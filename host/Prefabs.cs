@@ -169,7 +169,7 @@ public static class Prefabs
 
 		Engine.AddPrefab("Weapons/TriCannon", () => Weapon(typeof(WeaponBase), "Bullet", 10, 300, 200, 0.15f));
 		Engine.AddPrefab("Weapons/LongGun", () => Weapon(typeof(WeaponBase), "Bullet", 40, 600, 500, 0.6f));
-		Engine.AddPrefab("Weapons/ArrowCart", () => Weapon(typeof(WeaponArrowCart), null, 2, 0, 0, 2));
+		Engine.AddPrefab("Weapons/ArrowCart", () => Weapon(typeof(WeaponArrowCart), null, 100, 0, 0, 2));
 		Engine.AddPrefab("Weapons/FloatingMines", () => Weapon(typeof(WeaponMine), "Mine", 60, 0, 0, 4));
 		Engine.AddPrefab("Weapons/Boost", () => Weapon(typeof(WeaponBoost), null, 0, 0, 0, 10));
 		Engine.AddPrefab("Weapons/FlameThrower", () => Weapon(typeof(WeaponFlameThrower), null, 20, 0, 0, 1));

@@ -69,7 +69,7 @@ public class WeaponArrowCart : WeaponBase
 				Unit unit = hits[i].transform.GetComponent<Unit>();
 				if (unit != null)
 				{
-					unit.transform.root.GetComponent<Player>().InflictDamage(damage, _ownerID);
+					unit.transform.root.GetComponent<Player>().InflictDamage(damage * Time.deltaTime, _ownerID);
 					// Burn damage is scaled by frame time so it accrues per second, not per frame.
 					unit.SetOnFire(damage * Time.deltaTime, _ownerID);
 				}

@@ -113,11 +113,14 @@ public class WeaponJobTests
 	{
 		Player ship = Play.Fly("RoyalSelectButton");
 		Play.Put(ship, Play.aloft, 0);
-		Player enemy = Play.Npc(Factions.Blue);
+		Player enemy = Play.All<Player>().First(p => p.IsNPC() && p.GetFaction() == Factions.Blue && p.aircraft is HeavyAircraft);
 		Play.Do("key Mouse1");
 		Follow(ship, enemy, 10, 0.5f);
 		Assert.True(enemy.aircraft.health < enemy.aircraft.maxHealth);
 		Assert.True(enemy.aircraft.spawnedFire);
+		// Both carts spray for a second and hurt by the second, not by the frame.
+		Follow(ship, enemy, 10, 1.5f);
+		Assert.InRange(enemy.aircraft.maxHealth - enemy.aircraft.health, 200, 250);
 	}
 
 	[Fact]
