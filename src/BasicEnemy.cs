@@ -34,10 +34,11 @@ public class BasicEnemy : MonoBehaviour {
 	
 	void Update() {
 		SearchTarget();
+		// Waits for the next search while no player has been found or the target is gone.
+		if (_target == null)
+			return;
 		WeaponUpdate();
 		
-		// Throws if no player has been found yet; GetClosestTarget also throws on an empty scene
-		// because it reads targets[0].
 		transform.LookAt(_target.transform);
 		transform.Translate(Vector3.forward*_speed*Time.deltaTime);
 	}
@@ -94,7 +95,7 @@ public class BasicEnemy : MonoBehaviour {
 	
 	GameObject GetClosestTarget() {
 		GameObject[] targets = GameObject.FindGameObjectsWithTag("Player");
-		GameObject target = targets[0];
+		GameObject target = targets.Length > 0 ? targets[0] : null;
 		
 		for (int i = 1; i < targets.Length; i++) {
 			if (Vector3.Distance(targets[i].transform.position, transform.position) < Vector3.Distance(target.transform.position, transform.position)) {

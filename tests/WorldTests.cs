@@ -52,6 +52,10 @@ public class WorldTests
 	[Fact]
 	public void ABasicEnemyFliesAtTheNearestPlayerAndShoots()
 	{
+		Play.Start();
+		Play.Do("place Drones/BasicEnemy 0 0 0", "wait 0.1");
+		Assert.DoesNotContain(Play.output, l => l.Contains("Exception"));
+
 		Player ship = Play.Fly("RoyalSelectButton");
 		Play.Put(ship, Play.aloft, 0);
 		Play.Do("place Drones/BasicEnemy 0 1100 60");
