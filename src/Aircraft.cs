@@ -134,6 +134,7 @@ public class Aircraft : Unit{
 			// Parent first so the following local position, rotation and scale are relative to the
 			// aircraft.
 			obj.transform.parent = transform;
+			if (weaponSockets[_slot].go != null) Destroy(weaponSockets[_slot].go);
 			weaponSockets[_slot].go = obj;
 					
 			weaponSockets[_slot].go.transform.localPosition = weaponSockets[_slot].location;

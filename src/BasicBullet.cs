@@ -33,8 +33,10 @@ public class BasicBullet : Photon.MonoBehaviour
 		_travelSpeed += _projectileSpeed * Time.deltaTime;
 
 		//once the pre-defined travel max is reached remove the bullet
-		if (_travelSpeed > _maxTravelSpeed)
+		if (_travelSpeed > _maxTravelSpeed) {
 			DestroyBullet(false);
+			return;
+		}
 
 		RaycastHit hit;
 		//check if the projectile will collide with a unit, so that the unit can take damage

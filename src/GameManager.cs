@@ -208,7 +208,7 @@ public class GameManager : Photon.MonoBehaviour
 			}
 
 			if (GetLocalPlayer().player == null && Screen.lockCursor)
-				Screen.lockCursor = true;
+				Screen.lockCursor = false;
 		}
 		else
 		{

@@ -197,7 +197,7 @@ public class Player : Photon.MonoBehaviour {
 	{
 		randomHorizontal = Random.Range(-0.4f, 0.4f);
 		randomVertical = Random.Range(-0.4f, 0.4f);
-		randomTime = Random.Range(2, 3);
+		randomTime = Random.Range(2.0f, 3.0f);
 	}
 	
 	private void UpdateNetwork()

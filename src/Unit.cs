@@ -113,7 +113,7 @@ public class Unit : Photon.MonoBehaviour{
 		if (burnEffect != -1){
 			if (Time.time > burnEffect){
 				burnEffect = -1;
-				fireParticle.Stop();
+				if (health > 30) fireParticle.Stop();
 			}else{
 				// 10 per second over 10 s, about 100 in total.
 				AlterHealth(burnDamage * Time.deltaTime);

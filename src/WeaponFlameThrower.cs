@@ -31,6 +31,7 @@ public class WeaponFlameThrower : WeaponBase
 		
 		_shootTime = Time.time+shootCooldown;
 		particles.Play();
+		_ownerID = player.GetID();
 		
 		if (OffworldData.playAudio && clip != null)
 		{
