@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Collections.Generic;
 
 /// <summary>
 /// Health is kept between 0 and maxHealth; reaching 0 triggers Death.
@@ -208,13 +207,6 @@ public class Unit : Photon.MonoBehaviour{
 			ParticleBase particlescript = obj.GetComponent<ParticleBase>();
 			particlescript.SetTime(3);
 			
-			GameManager manager = GameObject.Find("GameController").GetComponent<GameManager>();
-			Player player = transform.root.GetComponent<Player>();
-			
-			int id = player.GetID();
-			
-			
-			
 			if (Offworld.OffworldData.playAudio && destroySound != null){
 				
 				GameObject audioObj = (GameObject)Instantiate(Resources.Load("ExplosionSound"), transform.position, Quaternion.identity);
@@ -232,7 +224,5 @@ public class Unit : Photon.MonoBehaviour{
 		
 		
 	}
-
-	private static Dictionary<string, int> ac;
 
 }
