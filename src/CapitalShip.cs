@@ -11,7 +11,6 @@ public class CapitalShip : Photon.MonoBehaviour {
 	private bool setup;
 
 	public Factions faction;
-	private Factions derp;
 
 	public Coordinate[] spawnPoints, turretPoints;
 
@@ -51,9 +50,8 @@ public class CapitalShip : Photon.MonoBehaviour {
 
 		name = "CapitalShip(" + faction + ")";
 
-		// Faction 0 spawns at z = -600 and the other faction at z = 700, on opposite sides of the
-		// origin.
-		if ((int) faction == 0) {
+		// Red spawns at z = -600 and Blue at z = 700, on opposite sides of the origin.
+		if (faction == Factions.Red) {
 			transform.position = new Vector3(0, 0, -600);
 		} else {
 			transform.position = new Vector3(0, 0, 700);
@@ -135,34 +133,34 @@ public class CapitalShip : Photon.MonoBehaviour {
 				}
 
 				if (manager.GetKillCamTimer() <= 0) {
-					Vector3 utputWhy = transform.TransformPoint(spawnPoints[chosenDock].position);
-					Vector3 cameraTarget = transform.TransformPoint(spawnPoints[chosenDock].position) - transform.position;
+					Vector3 dockPosition = transform.TransformPoint(spawnPoints[chosenDock].position);
+					Vector3 dockOffset = transform.TransformPoint(spawnPoints[chosenDock].position) - transform.position;
 
 
 					// Scales the offset from the ship's centre to the dock so the camera sits 20
 					// units beyond the dock, further out along that line.
-					float height = 20/Vector3.Distance(utputWhy, utputWhy+cameraTarget);
+					float offsetScale = 20/Vector3.Distance(dockPosition, dockPosition+dockOffset);
 					
-					Vector3 position = utputWhy + cameraTarget*height;
+					Vector3 position = dockPosition + dockOffset*offsetScale;
 					
 					
-					float x = utputWhy.x - transform.position.x;
-					float z = utputWhy.z - transform.position.z;
+					float x = dockPosition.x - transform.position.x;
+					float z = dockPosition.z - transform.position.z;
 					float angle = Mathf.Atan2(x, z) * 180 / Mathf.PI;
 					
-					x = Vector3.Distance(position, utputWhy);
-					z = position.y - utputWhy.y;
+					x = Vector3.Distance(position, dockPosition);
+					z = position.y - dockPosition.y;
 					float height_angle = Mathf.Atan2(x, z) * 180 / Mathf.PI * -1 + 90;
 					
 					Vector3 rotation = new Vector3(height_angle, angle-180, 0);
 					
 					float distance = Vector2.Distance(new Vector2(position.x, position.z), new Vector2(cameraFromPosition.x, cameraFromPosition.z));
 					
-					float height_returns = Vector2.Distance(new Vector2(position.x, position.z), new Vector2(camera.transform.position.x, camera.transform.position.z));
+					float remainingDistance = Vector2.Distance(new Vector2(position.x, position.z), new Vector2(camera.transform.position.x, camera.transform.position.z));
 					
 					// Fraction of the horizontal flight still remaining, going from 1 at the start
 					// to 0 at arrival.
-					float height_from_angle = height_returns/distance;
+					float remainingFraction = remainingDistance/distance;
 					
 					
 					// Last frame's arc height is removed before lerping, so the lift does not
@@ -171,7 +169,7 @@ public class CapitalShip : Photon.MonoBehaviour {
 					
 					// Sine lift over the flight. For example, at halfway through a 200-unit trip
 					// the camera is raised by sin(0.5π)·200/10 = 20 units.
-					heightAdd = (Mathf.Sin(height_from_angle*Mathf.PI)*distance)/10;
+					heightAdd = (Mathf.Sin(remainingFraction*Mathf.PI)*distance)/10;
 					
 					camera.transform.position = Vector3.Lerp(camera.transform.position, position, 3*Time.deltaTime);
 					camera.transform.rotation = Quaternion.Lerp(camera.transform.rotation, Quaternion.Euler(rotation), 3*Time.deltaTime);
