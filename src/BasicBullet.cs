@@ -7,8 +7,8 @@ public class BasicBullet : Photon.MonoBehaviour
 	protected int _ownerID			= -1;
 	
 	private float _projectileSpeed 	= 0;	//the distance moved every second
-	private float _travelSpeed 		= 0;	//how far the projectile has travelled so far
-	private float _maxTravelSpeed 	= 0;
+	private float _travelDistance 	= 0;	//how far the projectile has travelled so far
+	private float _maxTravelDistance 	= 0;
 	protected float _damage			= 0;	//how much damage can be inflicted to objects
 
 	public GameObject PFX; //Trail effect when bullet fires
@@ -30,10 +30,10 @@ public class BasicBullet : Photon.MonoBehaviour
 		}
 		
 		//how far did this bullet travel
-		_travelSpeed += _projectileSpeed * Time.deltaTime;
+		_travelDistance += _projectileSpeed * Time.deltaTime;
 
 		//once the pre-defined travel max is reached remove the bullet
-		if (_travelSpeed > _maxTravelSpeed) {
+		if (_travelDistance > _maxTravelDistance) {
 			DestroyBullet(false);
 			return;
 		}
@@ -118,7 +118,7 @@ public class BasicBullet : Photon.MonoBehaviour
 	{
 		_owner 				= owner;
 		_ownerID 			= id;
-		_maxTravelSpeed 	= maxTravelDistance;
+		_maxTravelDistance 	= maxTravelDistance;
 		_damage 			= dmg;
 		
 		//Can't have 0 speed, causes raycast issue in while firing
@@ -145,7 +145,7 @@ public class BasicBullet : Photon.MonoBehaviour
 			GameObject e;
 			
 			if (Offworld.OffworldData.multiplayer)
-				e = (GameObject)PhotonNetwork.Instantiate("ExplosionV1", transform.position, transform.rotation, 0);
+				e = PhotonNetwork.Instantiate("ExplosionV1", transform.position, transform.rotation, 0);
 			else
 				e = (GameObject)Instantiate(Resources.Load("ExplosionV1"), this.transform.position, this.transform.rotation);
 
@@ -155,7 +155,7 @@ public class BasicBullet : Photon.MonoBehaviour
 
 		// Networked bullets must be removed through Photon so every client drops its copy.
 		if (Offworld.OffworldData.multiplayer)
-			PhotonNetwork.Destroy(this.gameObject.GetComponent<PhotonView>().gameObject);
+			PhotonNetwork.Destroy(this.gameObject);
 		else
 			Destroy(this.gameObject);
 	}

@@ -91,7 +91,7 @@ public class BulletMine : BasicBullet {
 	void DestroyProjectile()
 	{
 		if (Offworld.OffworldData.multiplayer)
-			PhotonNetwork.Destroy(gameObject.GetComponent<PhotonView>().gameObject);
+			PhotonNetwork.Destroy(gameObject);
 		else
 			Destroy(this.gameObject);
 	}

@@ -49,7 +49,7 @@ public class WeaponBase : MonoBehaviour
 		GameObject obj;
 		
 		if (Offworld.OffworldData.multiplayer)
-			obj = (GameObject)PhotonNetwork.Instantiate("Projectiles/"+projectile, this.transform.position, Quaternion.Euler(transform.root.localEulerAngles), 0);
+			obj = PhotonNetwork.Instantiate("Projectiles/"+projectile, this.transform.position, Quaternion.Euler(transform.root.localEulerAngles), 0);
 		else
 			obj = (GameObject)Instantiate(Resources.Load("Projectiles/"+projectile), this.transform.position, Quaternion.Euler(transform.root.localEulerAngles));
 		

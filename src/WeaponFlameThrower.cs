@@ -12,7 +12,7 @@ public class WeaponFlameThrower : WeaponBase
 		GameObject ob = null;
 		
 		if (OffworldData.multiplayer)
-			ob = (GameObject)PhotonNetwork.Instantiate("Projectiles/"+name, this.transform.position, Quaternion.Euler(transform.localEulerAngles), 0);
+			ob = PhotonNetwork.Instantiate("Projectiles/"+name, this.transform.position, Quaternion.Euler(transform.localEulerAngles), 0);
 		else
 			ob = (GameObject)Instantiate(Resources.Load("Projectiles/"+name), this.transform.position, this.transform.rotation);
 		

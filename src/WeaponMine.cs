@@ -46,7 +46,7 @@ public class WeaponMine : WeaponBase
 				GameObject obj;
 			
 				if (Offworld.OffworldData.multiplayer)
-					obj = (GameObject)PhotonNetwork.Instantiate("Projectiles/"+projectile, this.transform.position + _position, Quaternion.Euler(transform.root.localEulerAngles), 0);
+					obj = PhotonNetwork.Instantiate("Projectiles/"+projectile, this.transform.position + _position, Quaternion.Euler(transform.root.localEulerAngles), 0);
 				else
 					obj = (GameObject)Instantiate(Resources.Load("Projectiles/"+projectile), this.transform.position + _position, Quaternion.Euler(transform.root.localEulerAngles));
 

@@ -18,7 +18,7 @@ public class WeaponSmoke : WeaponBase
 		GameObject obj;
 
 		if (Offworld.OffworldData.multiplayer)
-			obj = (GameObject)PhotonNetwork.Instantiate("Projectiles/"+projectile, this.transform.position, Quaternion.Euler(transform.root.localEulerAngles), 0);
+			obj = PhotonNetwork.Instantiate("Projectiles/"+projectile, this.transform.position, Quaternion.Euler(transform.root.localEulerAngles), 0);
 		else
 			obj = (GameObject)Instantiate(Resources.Load("Projectiles/"+projectile), this.transform.position, Quaternion.Euler(transform.root.localEulerAngles));
 
