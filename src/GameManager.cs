@@ -263,7 +263,7 @@ public class GameManager : Photon.MonoBehaviour
 
 		for (int i = killNotifications.Count - 1; i >= 0; i--)
 		{
-			if (Time.time > killNotifications[i].creationTime)
+			if (Time.time > killNotifications[i].expiryTime)
 			{
 				killNotifications.RemoveAt(i);
 			}
@@ -399,8 +399,6 @@ public class GameManager : Photon.MonoBehaviour
             }
 			
 			GUI.color = Color.white;
-			Color originalcolor = GUI.color;
-			GUI.color = originalcolor;
 			Texture2D activeTargetTexture = GetGamePlayer(targetedPlayer.GetID()).aircraftChoice == Offworld.Ship.Heavy ? targetHeavyTexture : targetLightTexture;
             
 			GUI.DrawTexture(new Rect(savedPlayerScreenPosition.x - activeTargetTexture.width/2, Screen.height - savedPlayerScreenPosition.y - activeTargetTexture.height/2, activeTargetTexture.width, activeTargetTexture.height), activeTargetTexture, ScaleMode.ScaleToFit, true);
@@ -1137,7 +1135,7 @@ public class GameManager : Photon.MonoBehaviour
 		//If the code gets to this point, it means that this is an NPC being created
 		gamePlayer.isNPC = true;
 		gamePlayer.owner = PhotonNetwork.player;
-		GameObject go = (PhotonNetwork.Instantiate("Ships/" + Offworld.OffworldData.teamSuffix[(int)GetGamePlayer(id).faction] + "_" + Offworld.OffworldData.availableAircrafts[(int)GetGamePlayer(id).aircraftChoice] + "Aircraft", position, Quaternion.identity, 0));
+		GameObject go = PhotonNetwork.Instantiate("Ships/" + Offworld.OffworldData.teamSuffix[(int)GetGamePlayer(id).faction] + "_" + Offworld.OffworldData.availableAircrafts[(int)GetGamePlayer(id).aircraftChoice] + "Aircraft", position, Quaternion.identity, 0);
 		gamePlayer.player = go.GetComponent<Player>();
 		gamePlayer.player.Create(true, faction, id, GetGamePlayer(id).weaponChoice, GetGamePlayer(id).aircraftChoice);
 		gamePlayer.player.aircraft.SetRotation(rotation);
@@ -1316,7 +1314,7 @@ public class GameManager : Photon.MonoBehaviour
 			return;
 
 		KillNotification notification = new KillNotification();
-		notification.creationTime = Time.time + 3.0f;
+		notification.expiryTime = Time.time + 3.0f;
 
 		string victimName = string.Empty;
 
@@ -1381,17 +1379,17 @@ public class GameManager : Photon.MonoBehaviour
 
 			notification.content = new List<NotificationContent>();
 
-			if (killer == -1)
+			if (killer == (int)Offworld.Types.PlayerKills.Terrain)
 			{
 				notification.content.Add(new NotificationContent(victimColor, victimName));
 				notification.content.Add(new NotificationContent(Color.black, "flew into a rock"));
 			}
-			else if (killer == -2)
+			else if (killer == (int)Offworld.Types.PlayerKills.Capital)
 			{
 				notification.content.Add(new NotificationContent(victimColor, victimName));
 				notification.content.Add(new NotificationContent(Color.black, "flew into a capital ship"));
 			}
-			else if (killer == -3)
+			else if (killer == (int)Offworld.Types.PlayerKills.PlayerCollision)
 			{
 				notification.content.Add(new NotificationContent(victimColor, victimName));
 				notification.content.Add(new NotificationContent(Color.black, "flew into another ship"));
@@ -1619,9 +1617,9 @@ public class GameManager : Photon.MonoBehaviour
 		}
 		else
 		{
-			bool currentStreamVersion = (bool)stream.ReceiveNext();
+			bool masterStatusChanged = (bool)stream.ReceiveNext();
 
-			if (currentStreamVersion)
+			if (masterStatusChanged)
 			{
 				hasUpdatedStream = true;
 
@@ -1965,7 +1963,7 @@ public class GameManager : Photon.MonoBehaviour
 
 	private struct KillNotification
 	{
-		public float creationTime;
+		public float expiryTime;
 		public List<NotificationContent> content;
 	}
 }
