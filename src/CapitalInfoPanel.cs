@@ -13,7 +13,7 @@ public class CapitalInfoPanel : MonoBehaviour
     public GameObject capitalInfoPanel;
 
     private int _blueResources;
-    private int _redRresources;
+    private int _redResources;
 
     private int _bluePlayers;
     private int _redPlayers;
@@ -62,7 +62,7 @@ public class CapitalInfoPanel : MonoBehaviour
         // set some other way, the colours and banners never change again.
         if (!setFactions && manager.GetLocalPlayer() != null)
         {
-            this.SetFactions();
+            SetFactions();
         }
 	}
 
@@ -92,14 +92,11 @@ public class CapitalInfoPanel : MonoBehaviour
 
     private void UpdateRespawns()
     {
-        // Each team's resources and players are read into the field of the opposite colour. The
-        // swap is undone by the Red and Blue branches below, so a Red player sees Red totals on
-        // their own side.
-        _redRresources = manager.GetTeamResources(Factions.Blue);
-        _blueResources = manager.GetTeamResources(Factions.Red);
+        _blueResources = manager.GetTeamResources(Factions.Blue);
+        _redResources = manager.GetTeamResources(Factions.Red);
 
-        _redPlayers = manager.GetTeamPlayers(Factions.Blue);
-        _bluePlayers = manager.GetTeamPlayers(Factions.Red);
+        _bluePlayers = manager.GetTeamPlayers(Factions.Blue);
+        _redPlayers = manager.GetTeamPlayers(Factions.Red);
 
         _blueHealth = manager.GetCapitalHealth01(Factions.Blue);
         _redHealth = manager.GetCapitalHealth01(Factions.Red);
@@ -110,8 +107,8 @@ public class CapitalInfoPanel : MonoBehaviour
             if (manager.GetLocalPlayer().faction == Factions.Red)
             {
                 // The count is resources plus living players, shown against a fixed 100.
-                _playerRespawn.text = (_blueResources + _bluePlayers) + "/100";
-                _enemyRespawn.text = (_redRresources + _redPlayers) + "/100";
+                _playerRespawn.text = (_redResources + _redPlayers) + "/100";
+                _enemyRespawn.text = (_blueResources + _bluePlayers) + "/100";
 
                 if (manager.GetCapitalHealth01(Factions.Red) >= 0)
                 {
@@ -128,8 +125,8 @@ public class CapitalInfoPanel : MonoBehaviour
             }
             if (manager.GetLocalPlayer().faction == Factions.Blue)
             {
-                _playerRespawn.text = (_redRresources + _redPlayers) + "/100";
-                _enemyRespawn.text = (_blueResources + _bluePlayers) + "/100";
+                _playerRespawn.text = (_blueResources + _bluePlayers) + "/100";
+                _enemyRespawn.text = (_redResources + _redPlayers) + "/100";
 
                 if (manager.GetCapitalHealth01(Factions.Blue) >= 0)
                 {
