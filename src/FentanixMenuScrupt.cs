@@ -40,7 +40,7 @@ public class FentanixMenuScrupt : MonoBehaviour {
 	}
 
 	public void OnButton(GameObject buttonPressed){
-		var cameraMain = GameObject.Find ("CameraMain").GetComponent<Music>();
+		var music = GameObject.Find ("CameraMain").GetComponent<Music>();
 		// Cases match GameObject names, so renaming a button in the scene silently stops its case
 		// from firing.
 		switch(buttonPressed.name){
@@ -69,7 +69,7 @@ public class FentanixMenuScrupt : MonoBehaviour {
 				LogoPanel.SetActive(true);
 				break;
 			case "MuteButton":
-				cameraMain.ChangeMusicState();
+				music.ChangeMusicState();
 				break;
 			case "MultiplayerButton":
 				if(Application.loadedLevel==0){

@@ -68,16 +68,8 @@ public class GameOverPanel : MonoBehaviour
 
     void setWinner()
     {
-       int kills = interfaceScript._kills;
-
         // Resets the stored primary weapon when the match ends.
         manager.playerPrimaryWeapon = Offworld.AircraftWeapons.LongGun;
-
-        if (interfaceScript._kills < 0) { kills = 0; }
-       // If deaths is zero the division gives infinity or NaN. Negative kills are raised to 0 for
-       // this ratio only, while the labels below still show the raw values. The result is never
-       // shown.
-       int percentage = Mathf.RoundToInt(((float)kills / interfaceScript._deaths) * 100);
 
        KillLabel.text = interfaceScript._kills.ToString();
        DeathLabel.text = interfaceScript._deaths.ToString();

@@ -175,13 +175,13 @@ public class InterfaceScript : MonoBehaviour
 					// label, so any other value would give an empty label and the sprite name
 					// "Icon".
 					manager.playerSecondaryWeapon = _lightSecondary;
-					string Secondary = string.Empty;
+					string lightSecondary = string.Empty;
 					if (manager.playerSecondaryWeapon == AircraftWeapons.Boost)
-						Secondary = "Boost";
+						lightSecondary = "Boost";
 					if (manager.playerSecondaryWeapon == AircraftWeapons.FloatingMines)
-						Secondary = "Mines";
-					SelectSecondaryButton.transform.FindChild("SmokeIcon").GetComponent<UISprite>().spriteName = "Icon" + Secondary;
-					SelectSecondaryButton.transform.FindChild("Label").GetComponent<UILabel>().text = Secondary;
+						lightSecondary = "Mines";
+					SelectSecondaryButton.transform.FindChild("SmokeIcon").GetComponent<UISprite>().spriteName = "Icon" + lightSecondary;
+					SelectSecondaryButton.transform.FindChild("Label").GetComponent<UILabel>().text = lightSecondary;
 
                     ClassSelectPanel.SetActive(false);
             break;
@@ -395,16 +395,16 @@ public class InterfaceScript : MonoBehaviour
 
         // A missing key gives 0, which counts as inverted, so a first run starts with inversion on
         // and the checkbox unticked.
-        int tempInt = PlayerPrefs.GetInt("yInvert");
+        int storedInvert = PlayerPrefs.GetInt("yInvert");
 
-        if (tempInt == -1)
+        if (storedInvert == -1)
         {
             OffworldData.yInvert = false;
             _invertCheckbox.isChecked = true;
             _invertLabel.text = "Axis Inverted";
         }
 
-        else if (tempInt >= 0)
+        else if (storedInvert >= 0)
         {
             OffworldData.yInvert = true;
             _invertCheckbox.isChecked = false;
