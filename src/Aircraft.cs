@@ -206,7 +206,7 @@ public class Aircraft : Unit{
 		if (dodgeTo > 0.0f){
 			
 			// Sideways slide at input times forward speed while dodgeTo counts down.
-			transform.Translate(Vector3.right * dodge * (speed * 1.0f) * Time.deltaTime);	
+			transform.Translate(Vector3.right * dodge * speed * Time.deltaTime);	
 			dodgeTo -= Time.deltaTime;	
 		}
 		

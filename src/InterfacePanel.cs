@@ -34,7 +34,7 @@ public class InterfacePanel : MonoBehaviour
     private float _maxHealthValue;
 
     private int _blueResources;
-    private int _redRresources;
+    private int _redResources;
 
     private UILabel _playerRespawn;
     private UILabel _enemyRespawn;

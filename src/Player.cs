@@ -433,7 +433,6 @@ public class Player : Photon.MonoBehaviour {
 		while (actualBearing < 0)
 			actualBearing += 360;
 		
-		float bearingX = actualBearing;
 		float bearingXDegree = Mathf.Clamp((actualBearing - 180), -10.0f, 10.0f) / 10; 
 		
 		float originY = transform.position.y;
