@@ -145,9 +145,9 @@ public class Cannon : Photon.MonoBehaviour {
 			// The turn rate is proportional to the error and capped at aimSpeed. For example, an
 			// error of 10 degrees gives 100 degrees per second, and anything over 23 degrees turns
 			// at the full 230.
-			float force = Mathf.Clamp((yRotation-180)*10, -aimSpeed, aimSpeed);
+			float yawSpeed = Mathf.Clamp((yRotation-180)*10, -aimSpeed, aimSpeed);
 
-			rotateY.transform.eulerAngles = new Vector3(0, rotateY.transform.eulerAngles.y - force * Time.deltaTime, 0);
+			rotateY.transform.eulerAngles = new Vector3(0, rotateY.transform.eulerAngles.y - yawSpeed * Time.deltaTime, 0);
 
 			float distance = Vector2.Distance(new Vector2(rotateX.position.x, rotateX.position.z), new Vector2(target.position.x, target.position.z));
 
@@ -161,12 +161,12 @@ public class Cannon : Photon.MonoBehaviour {
 			while (xRotation > 360) xRotation -= 360;
 			while (xRotation < 0) xRotation += 360;
 			
-			float rotating = Mathf.Clamp((xRotation-180)*10, -aimSpeed, aimSpeed);
+			float pitchSpeed = Mathf.Clamp((xRotation-180)*10, -aimSpeed, aimSpeed);
 			
-			rotateX.transform.localEulerAngles = new Vector3(rotateX.transform.localEulerAngles.x - rotating * Time.deltaTime, 0, 0);
+			rotateX.transform.localEulerAngles = new Vector3(rotateX.transform.localEulerAngles.x - pitchSpeed * Time.deltaTime, 0, 0);
 
 			// Fire only when neither axis is saturated, meaning both errors are below 23 degrees.
-			if (force > -aimSpeed && force < aimSpeed && rotating > -aimSpeed && rotating < aimSpeed) {
+			if (yawSpeed > -aimSpeed && yawSpeed < aimSpeed && pitchSpeed > -aimSpeed && pitchSpeed < aimSpeed) {
 				if (Physics.Raycast(rotateX.transform.position, rotateX.transform.forward, out hit, Vector3.Distance(rotateX.position, target.position), (int) LayerMasks.noAlerts)) {
 					// The ray runs along the barrel and must hit the target's root before the
 					// cannon fires.
@@ -272,7 +272,7 @@ public class Cannon : Photon.MonoBehaviour {
 		script.SetTime(1.1f);
 		dead = true; 
 
-		DestroyProjectile();
+		DestroyGunBase();
 	}
 	
 	[RPC] //RPC version of 'InflictDamage'
@@ -314,7 +314,7 @@ public class Cannon : Photon.MonoBehaviour {
 		return 	health <= 0;
 	}
 
-	void DestroyProjectile(){
+	void DestroyGunBase(){
 		Destroy(gameObject.transform.FindChild("BigBerthaBase").gameObject);
 	}
 }

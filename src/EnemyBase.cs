@@ -15,9 +15,9 @@ public class EnemyBase : MonoBehaviour {
 	//Movement
 	private float _rotationSpeed, _moveSpeed;
 	private float _patrolTime, _changeDirection;
-	private Vector3 _patrolPosition;
+	private Vector3 _patrolRotation;
 	
-	private Vector3 _retreatPosition;
+	private Vector3 _retreatRotation;
 	private float _retreatTime;
 	
 	//Preference
@@ -59,11 +59,11 @@ public class EnemyBase : MonoBehaviour {
 		if (Time.time > _changeDirection) {
 			// Only the yaw is randomised; since it is an Euler angle, the range -500 to 500 wraps
 			// around.
-			_patrolPosition = new Vector3(0, Random.Range(-500, 500), 0);
+			_patrolRotation = new Vector3(0, Random.Range(-500, 500), 0);
 			_changeDirection = Time.time + 5;
 		}
 		
-		transform.rotation = Quaternion.Slerp(transform.rotation, Quaternion.Euler(_patrolPosition), _rotationSpeed*Time.deltaTime);
+		transform.rotation = Quaternion.Slerp(transform.rotation, Quaternion.Euler(_patrolRotation), _rotationSpeed*Time.deltaTime);
 		transform.Translate(Vector3.forward*_moveSpeed*Time.deltaTime);
 	}
 	
@@ -92,7 +92,7 @@ public class EnemyBase : MonoBehaviour {
 		// Zero marks "not started" here too. The retreat heading is picked once per retreat.
 		if (_retreatTime == 0) {
 			_retreatTime = Time.time+10;
-			_retreatPosition = new Vector3(0, Random.Range(-500, 500), 0);
+			_retreatRotation = new Vector3(0, Random.Range(-500, 500), 0);
 		}
 		
 		if (Time.time > _retreatTime) {
@@ -100,7 +100,7 @@ public class EnemyBase : MonoBehaviour {
 			behaviour = BehaviourStates.Patrol;
 		}
 		
-		transform.rotation = Quaternion.Slerp(transform.rotation, Quaternion.Euler(_retreatPosition), _rotationSpeed*Time.deltaTime);
+		transform.rotation = Quaternion.Slerp(transform.rotation, Quaternion.Euler(_retreatRotation), _rotationSpeed*Time.deltaTime);
 		transform.Translate(Vector3.forward*_moveSpeed*Time.deltaTime);
 	}
 }
