@@ -3,7 +3,7 @@ using UnityEngine;
 using Offworld;
 using Xunit;
 
-// Jobs 10 to 12: capital ships and cannons, the HUD, the match end.
+// Capital ships and cannons, the HUD, the match end.
 public class BattleTests
 {
 	static Cannon CannonAt(Vector3 position)

@@ -3,7 +3,7 @@ using UnityEngine;
 using Offworld;
 using Xunit;
 
-// Jobs 13 to 15: pause, targeting, full screen and leaving.
+// Pause, targeting, full screen and leaving.
 public class ControlTests
 {
 	static bool Checked(GameObject button)

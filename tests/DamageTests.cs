@@ -2,7 +2,7 @@ using UnityEngine;
 using Offworld;
 using Xunit;
 
-// Job 8: damage and death.
+// Damage and death.
 public class DamageTests
 {
 	[Fact]

@@ -4,7 +4,7 @@ using UnityEngine;
 using Offworld;
 using Xunit;
 
-// Jobs 6 to 8: flying, weapons, damage and death.
+// Flying, weapons, damage and death.
 public class FlightTests
 {
 	[Fact]

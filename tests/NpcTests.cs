@@ -3,7 +3,7 @@ using UnityEngine;
 using Offworld;
 using Xunit;
 
-// Job 9: NPC pilots.
+// NPC pilots.
 public class NpcTests
 {
 	// Two ships alone at the edge of the field, where no other pilot looks.

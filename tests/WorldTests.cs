@@ -3,7 +3,7 @@ using UnityEngine;
 using Offworld;
 using Xunit;
 
-// Jobs 16 and 17: burning scenery and drones.
+// Burning scenery and drones.
 public class WorldTests
 {
 	[Fact]
