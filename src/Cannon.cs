@@ -184,7 +184,7 @@ public class Cannon : Photon.MonoBehaviour {
 						} else {
 							proj = (GameObject) Instantiate(Resources.Load("Projectiles/" + projectile), rotateX.transform.position, Quaternion.Euler(rotateX.transform.eulerAngles));
 						}
-						// The -4 is passed straight to BasicBullet as it stands.
+						// -4 names a turret as the killer in the kill feed.
 						proj.GetComponent<BasicBullet>().SetOwner(transform.root.gameObject, -4, bulletSpeed, bulletDamage, bulletMaxDistance);
 					}
 				}
